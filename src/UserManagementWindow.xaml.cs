@@ -72,10 +72,9 @@ namespace Qualero.LineGene.View.UI.Windows
                 }
                 userInfo.FailedPasswordAttemptCount = user.FailedPasswordAttemptCount;
 
-                UserDataAccessor UserPermission = new UserDataAccessor();
                 string words = null;
                 int i = 0;
-                foreach (string permission in UserPermission.GetUserAllPermissions(user.UserID))
+                foreach (string permission in u.GetUserAllPermissions(user.UserID))
                 {
                     if (permission == "user:manage")
                     {
@@ -197,7 +196,7 @@ namespace Qualero.LineGene.View.UI.Windows
                     }
                     userDataAccessor.InsertUser(IUser);
                     //获取新建用户的ID
-                    int userid = userDataAccessor.GetAllUserInfos().Last<UserInfo>().UserID;
+                    int userid = userDataAccessor.GetAllUserInfos().Last().UserID;
                     //设置新建用户权限
                     UserPermission userPermission = new UserPermission();
                     if (userAddWindow.UserManage.IsChecked == true)
@@ -285,7 +284,7 @@ namespace Qualero.LineGene.View.UI.Windows
                         MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.AdminCannotBeUpdate"));
                         return;
                     }
-                    foreach (string permission in userDataAccessor.GetUserAllPermissions((gridProducts.SelectedItem as MyUserInfo).UserID))
+                    foreach (string permission in userDataAccessor.GetUserAllPermissions(myUserInfo.UserID))
                     {
                         if(permission.Equals("user:manage"))
                         {
@@ -382,9 +381,8 @@ namespace Qualero.LineGene.View.UI.Windows
                             IUser.LastLockedTime = Convert.ToDateTime(myUserInfo.LastLockedTime);
                         }
 
-                        UserDataAccessor User = new UserDataAccessor();
-                        User.DeleteUserAllPermissions(IUser.UserID);
-                        User.UpdateUser(IUser);
+                        userDataAccessor.DeleteUserAllPermissions(IUser.UserID);
+                        userDataAccessor.UpdateUser(IUser);
                         UserPermission userPermission = new UserPermission();
                         if (userUpdateWindow.UserManage.IsChecked == true)
                         {

@@ -157,10 +157,9 @@ namespace Qualero.LineGene.View.UI.Windows
         {
             bool isUesrExist = false;
             UserDataAccessor userManager = new UserDataAccessor();
-            List<UserInfo> UserInfos = userManager.GetAllUserInfos().ToList<UserInfo>();
-            foreach (UserInfo UserInfo in UserInfos)
+            foreach (UserInfo userInfo in userManager.GetAllUserInfos())
             {
-                if (UserInfo.UserName.Equals(txtUserName.Text.Trim()))
+                if (userInfo.UserName.Equals(txtUserName.Text.Trim()))
                 {
                     isUesrExist = true;
                 }

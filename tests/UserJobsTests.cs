@@ -24,7 +24,7 @@ namespace Qualero.LineGene.Tests
             UserInfo user = new UserInfo { UserName = name, Password = encryption.Md5Encrypt(passwordSalt + password), PasswordSalt = passwordSalt, Disabled = false, Locked = false, CreateTime = DateTime.Now };
             Assert.False(accessor.IsUserNameExisted(user));
             accessor.InsertUser(user);
-            int userid = accessor.GetAllUserInfos().Last<UserInfo>().UserID;
+            int userid = accessor.GetAllUserInfos().Last().UserID;
             foreach (string permission in permissions)
             {
                 accessor.InsertUserPermission(new UserPermission { UserID = userid, Permission = permission });
