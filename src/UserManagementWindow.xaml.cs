@@ -27,9 +27,9 @@ namespace Qualero.LineGene.View.UI.Windows
 
         private void Refresh()
         {
-            UserDataAccessor u = new UserDataAccessor();
+            UserDataAccessor userDataAccessor = new UserDataAccessor();
             IList<MyUserInfo> myUser = new List<MyUserInfo>();
-            foreach(UserInfo user in u.GetAllUserInfos())
+            foreach(UserInfo user in userDataAccessor.GetAllUserInfos())
             {
                 MyUserInfo userInfo = new MyUserInfo();
                 userInfo.UserID = user.UserID;
@@ -74,7 +74,7 @@ namespace Qualero.LineGene.View.UI.Windows
 
                 string words = null;
                 int i = 0;
-                foreach (string permission in u.GetUserAllPermissions(user.UserID))
+                foreach (string permission in userDataAccessor.GetUserAllPermissions(user.UserID))
                 {
                     if (permission == "user:manage")
                     {
@@ -128,7 +128,7 @@ namespace Qualero.LineGene.View.UI.Windows
                 userInfo.Permission = words;
                 myUser.Add(userInfo);
             }
-            gridProducts.ItemsSource = myUser;
+            gridUsers.ItemsSource = myUser;
         }
 
         //删除账号
@@ -136,12 +136,12 @@ namespace Qualero.LineGene.View.UI.Windows
         {
             try
             {
-                if(gridProducts.SelectedItems.Count>1)
+                if(gridUsers.SelectedItems.Count>1)
                 {
                     MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.SelectOnlyOneLine"));
                     return;
                 }
-                MyUserInfo myUserInfo = gridProducts.SelectedItem as MyUserInfo;
+                MyUserInfo myUserInfo = gridUsers.SelectedItem as MyUserInfo;
                 if (myUserInfo != null)
                 {
                     if (myUserInfo.UserName.Equals("admin"))
@@ -180,21 +180,21 @@ namespace Qualero.LineGene.View.UI.Windows
                 {
                     
                     string passwordSalt=encryption.GetRandomString();
-                    UserInfo IUser = new UserInfo();
-                    IUser.UserName = userAddWindow.txtUserName.Text;
-                    IUser.Password = encryption.Md5Encrypt(passwordSalt+userAddWindow.txtPassword.Password);
-                    IUser.PasswordSalt = passwordSalt;
-                    IUser.Disabled = false;
-                    IUser.Locked = false;
-                    IUser.CreateTime = DateTime.Now;
+                    UserInfo user = new UserInfo();
+                    user.UserName = userAddWindow.txtUserName.Text;
+                    user.Password = encryption.Md5Encrypt(passwordSalt+userAddWindow.txtPassword.Password);
+                    user.PasswordSalt = passwordSalt;
+                    user.Disabled = false;
+                    user.Locked = false;
+                    user.CreateTime = DateTime.Now;
                     UserDataAccessor userDataAccessor = new UserDataAccessor();
                     //查询新建的用户名是否存在
-                    if(userDataAccessor.IsUserNameExisted(IUser))
+                    if(userDataAccessor.IsUserNameExisted(user))
                     {
                         MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.UserNameAlreadyExisted"));
                         return;
                     }
-                    userDataAccessor.InsertUser(IUser);
+                    userDataAccessor.InsertUser(user);
                     //获取新建用户的ID
                     int userid = userDataAccessor.GetAllUserInfos().Last().UserID;
                     //设置新建用户权限
@@ -235,25 +235,25 @@ namespace Qualero.LineGene.View.UI.Windows
         //修改密码
         private void ChangePassword_Click(object sender, RoutedEventArgs e)
         {
-            if (gridProducts.SelectedItems.Count > 1)
+            if (gridUsers.SelectedItems.Count > 1)
             {
                 MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.SelectOnlyOneLine"));
                 return;
             }
-            MyUserInfo myUserInfo = gridProducts.SelectedItem as MyUserInfo;
+            MyUserInfo myUserInfo = gridUsers.SelectedItem as MyUserInfo;
             if (myUserInfo == null)
             {
                 MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.SelectLine"));
                 return;
             }
-            UserInfo IUser = new UserInfo()
+            UserInfo user = new UserInfo()
             {
                 UserID = myUserInfo.UserID,
                 UserName = myUserInfo.UserName,
                 Password = myUserInfo.Password,
                 PasswordSalt = myUserInfo.PasswordSalt
             };
-            ChangePasswordWindow view = new ChangePasswordWindow(IUser);
+            ChangePasswordWindow view = new ChangePasswordWindow(user);
             view.Owner = this;
             if(view.ShowDialog()==true)
             {
@@ -268,7 +268,7 @@ namespace Qualero.LineGene.View.UI.Windows
         {
             try
             {
-                if(gridProducts.SelectedItems.Count > 1)
+                if(gridUsers.SelectedItems.Count > 1)
                 {
                     MsgBoxHelper.MsgBox.ShowWarning(I18nHelper.GetMessage("UserManagementWindow.SelectOnlyOneLine"));
                     return;
@@ -276,7 +276,7 @@ namespace Qualero.LineGene.View.UI.Windows
                 EncryptionHelper encryption = new EncryptionHelper();
                 UserUpdateWindow userUpdateWindow = new UserUpdateWindow(false);
                 UserDataAccessor userDataAccessor = new UserDataAccessor();
-                MyUserInfo myUserInfo = gridProducts.SelectedItem as MyUserInfo;
+                MyUserInfo myUserInfo = gridUsers.SelectedItem as MyUserInfo;
                 if (myUserInfo != null)
                 {
                     if (myUserInfo.UserName.Equals("admin"))
@@ -328,83 +328,83 @@ namespace Qualero.LineGene.View.UI.Windows
                     }
                     if (userUpdateWindow.ShowDialog() == true)
                     {
-                        UserInfo IUser = new UserInfo();
+                        UserInfo user = new UserInfo();
                         string passwordSalt = encryption.GetRandomString();
-                        IUser.UserID = myUserInfo.UserID;
-                        IUser.UserName = userUpdateWindow.txtUserName.Text;
+                        user.UserID = myUserInfo.UserID;
+                        user.UserName = userUpdateWindow.txtUserName.Text;
                         if (userUpdateWindow.txtPassword.Password != string.Empty)
                         {
-                            IUser.Password = encryption.Md5Encrypt(passwordSalt + userUpdateWindow.txtPassword.Password);
-                            IUser.PasswordSalt = passwordSalt;
+                            user.Password = encryption.Md5Encrypt(passwordSalt + userUpdateWindow.txtPassword.Password);
+                            user.PasswordSalt = passwordSalt;
                         }
                         else
                         {
-                            IUser.Password = myUserInfo.Password;
-                            IUser.PasswordSalt = myUserInfo.PasswordSalt;
+                            user.Password = myUserInfo.Password;
+                            user.PasswordSalt = myUserInfo.PasswordSalt;
                         }
                         if (userUpdateWindow.DisabledAccount.IsChecked == true)
                         {
-                            IUser.Disabled = true;
+                            user.Disabled = true;
                         }
                         else
                         {
-                            IUser.Disabled = false;
+                            user.Disabled = false;
                         }
 
                         if (userUpdateWindow.StkUnlockUser.Visibility == Visibility.Visible)
                         {
                             if (userUpdateWindow.UnlockUser.IsChecked == true)
                             {
-                                IUser.Locked = false;
-                                IUser.FailedPasswordAttemptCount = 0;
+                                user.Locked = false;
+                                user.FailedPasswordAttemptCount = 0;
                             }
                             else
                             {
-                                IUser.Locked = true;
-                                IUser.FailedPasswordAttemptCount = myUserInfo.FailedPasswordAttemptCount;
+                                user.Locked = true;
+                                user.FailedPasswordAttemptCount = myUserInfo.FailedPasswordAttemptCount;
                             }
                         }
                         else
                         {
-                            IUser.FailedPasswordAttemptCount = myUserInfo.FailedPasswordAttemptCount;
+                            user.FailedPasswordAttemptCount = myUserInfo.FailedPasswordAttemptCount;
                         }
                         
 
-                        IUser.CreateTime = Convert.ToDateTime(myUserInfo.CreateTime);
+                        user.CreateTime = Convert.ToDateTime(myUserInfo.CreateTime);
                         if (myUserInfo.LastLoginTime != string.Empty)
                         {
-                            IUser.LastLoginTime = Convert.ToDateTime(myUserInfo.LastLoginTime);
+                            user.LastLoginTime = Convert.ToDateTime(myUserInfo.LastLoginTime);
                         }
-                        IUser.LastLoginAddress = myUserInfo.LastLoginAddress;
+                        user.LastLoginAddress = myUserInfo.LastLoginAddress;
                         if (myUserInfo.LastLockedTime != string.Empty)
                         {
-                            IUser.LastLockedTime = Convert.ToDateTime(myUserInfo.LastLockedTime);
+                            user.LastLockedTime = Convert.ToDateTime(myUserInfo.LastLockedTime);
                         }
 
-                        userDataAccessor.DeleteUserAllPermissions(IUser.UserID);
-                        userDataAccessor.UpdateUser(IUser);
+                        userDataAccessor.DeleteUserAllPermissions(user.UserID);
+                        userDataAccessor.UpdateUser(user);
                         UserPermission userPermission = new UserPermission();
                         if (userUpdateWindow.UserManage.IsChecked == true)
                         {
-                            userPermission.UserID = IUser.UserID;
+                            userPermission.UserID = user.UserID;
                             userPermission.Permission = "user:manage";
                             userDataAccessor.InsertUserPermission(userPermission);
                         }
                         if (userUpdateWindow.ExperRun.IsChecked == true)
                         {
-                            userPermission.UserID = IUser.UserID;
+                            userPermission.UserID = user.UserID;
                             userPermission.Permission = "exper:run";
                             userDataAccessor.InsertUserPermission(userPermission);
                         }
                         if (userUpdateWindow.ExperView.IsChecked == true)
                         {
-                            userPermission.UserID = IUser.UserID;
+                            userPermission.UserID = user.UserID;
                             userPermission.Permission = "exper:view";
                             userDataAccessor.InsertUserPermission(userPermission);
                         }
                         if (userUpdateWindow.ExperManage.IsChecked == true)
                         {
-                            userPermission.UserID = IUser.UserID;
+                            userPermission.UserID = user.UserID;
                             userPermission.Permission = "exper:manage";
                             userDataAccessor.InsertUserPermission(userPermission);
                         }

@@ -52,13 +52,13 @@ namespace Qualero.LineGene.View.UI.Windows
         /// <summary>
         /// 判断是否是数字
         /// </summary>
-        public static bool isNumberic(string _string)
+        public static bool IsNumeric(string text)
         {
-            if (string.IsNullOrEmpty(_string))
+            if (string.IsNullOrEmpty(text))
             {
                 return false;
             }
-            foreach (char chr in _string)
+            foreach (char chr in text)
             {
                 if (!Char.IsDigit(chr))
                 {
@@ -74,7 +74,7 @@ namespace Qualero.LineGene.View.UI.Windows
         {
             if (e.DataObject.GetDataPresent(typeof(String)))
             {
-                if (!isNumberic((String)e.DataObject.GetData(typeof(String))))
+                if (!IsNumeric((String)e.DataObject.GetData(typeof(String))))
                     e.CancelCommand();
             }
             else
@@ -97,7 +97,7 @@ namespace Qualero.LineGene.View.UI.Windows
         /// </summary>
         private void txtID_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (!isNumberic(e.Text))
+            if (!IsNumeric(e.Text))
             {
                 e.Handled = true;
             }
@@ -155,16 +155,16 @@ namespace Qualero.LineGene.View.UI.Windows
         //检查用户名是否存在
         private bool IsUserExist()
         {
-            bool isUesrExist = false;
+            bool isUserExist = false;
             UserDataAccessor userManager = new UserDataAccessor();
             foreach (UserInfo userInfo in userManager.GetAllUserInfos())
             {
                 if (userInfo.UserName.Equals(txtUserName.Text.Trim()))
                 {
-                    isUesrExist = true;
+                    isUserExist = true;
                 }
             }
-            return isUesrExist;
+            return isUserExist;
         }
     }
 }
