@@ -7,12 +7,12 @@ using System.Linq;
 namespace Qualero.LineGene.Tests
 {
     // Each test makes the calls that the window's handler makes, in its order, on a database file of its own.
-    public class UserJobsTests
+    public class UserManagementTests
     {
         private readonly EncryptionHelper encryption = new EncryptionHelper();
         private readonly UserDataAccessor accessor = new UserDataAccessor();
 
-        public UserJobsTests()
+        public UserManagementTests()
         {
             UserDataAccessor.DatabasePath = Path.Combine(Path.GetTempPath(), "LineGene-" + Guid.NewGuid() + ".db");
         }
@@ -83,12 +83,12 @@ namespace Qualero.LineGene.Tests
             UserInfo row = Stored(id);
 
             // UserManagementWindow.Update_Click: the row's values as the list shows them, "unlock" chosen.
-            UserInfo IUser = new UserInfo { UserID = id, UserName = "renamed", Password = row.Password, PasswordSalt = row.PasswordSalt, Disabled = true, Locked = false, FailedPasswordAttemptCount = 0 };
-            IUser.CreateTime = Convert.ToDateTime(row.CreateTime.ToString("yyyy-MM-dd HH:mm:ss"));
-            IUser.LastLoginAddress = row.LastLoginAddress;
-            accessor.DeleteUserAllPermissions(IUser.UserID);
-            accessor.UpdateUser(IUser);
-            accessor.InsertUserPermission(new UserPermission { UserID = IUser.UserID, Permission = "exper:view" });
+            UserInfo updated = new UserInfo { UserID = id, UserName = "renamed", Password = row.Password, PasswordSalt = row.PasswordSalt, Disabled = true, Locked = false, FailedPasswordAttemptCount = 0 };
+            updated.CreateTime = Convert.ToDateTime(row.CreateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+            updated.LastLoginAddress = row.LastLoginAddress;
+            accessor.DeleteUserAllPermissions(updated.UserID);
+            accessor.UpdateUser(updated);
+            accessor.InsertUserPermission(new UserPermission { UserID = updated.UserID, Permission = "exper:view" });
 
             UserInfo user = Stored(id);
             Assert.Equal("renamed", user.UserName);
