@@ -1,8 +1,6 @@
 using Qualero.LineGene.DataAccessors;
 using Qualero.LineGene.Models;
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
